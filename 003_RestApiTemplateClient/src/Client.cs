@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using RestApiTemplate.Models;
 using RestApiTemplate.Models.Configuration;
 using RestApiTemplate.Models.DataAnnotations;
-using RestApiTemplate.Models.Requests.Auth;
+using RestApiTemplate.Models.Request.Auth;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
