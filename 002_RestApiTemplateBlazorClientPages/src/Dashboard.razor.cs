@@ -24,8 +24,8 @@ namespace RestApiTemplate.BlazorClient.Pages
         ILocalStorageService Storage { get; set; }
 
         /// <summary>
-        /// Checks run in order with no return, so a missing token or email and an unverified flag
-        /// both issue a navigation; the later call to email verification wins.
+        /// A missing token or email sends the user to login; otherwise an unverified flag sends
+        /// them to email verification.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -39,7 +39,7 @@ namespace RestApiTemplate.BlazorClient.Pages
             {
                 NavigationManager.NavigateTo("login");
             }
-            if (!verified)
+            else if (!verified)
             {
                 NavigationManager.NavigateTo("emailverif");
             }

@@ -121,15 +121,16 @@ namespace RestApiTemplate.Client {
                 // If we are using anything else, pass it as the content
                 var queryParams = new List<KeyValuePair<string, string>>();
 
+                // Convert request to key-values
+                var requestParams = RequestToKeyValues<T>(request);
+
                 // Set base parameters
                 if (BaseParameters != null) {
-                    // The lists are added without merging, so a key found in both goes into the
-                    // form twice, base value first.
-                    queryParams.AddRange(BaseParameters);
+                    // A key found in both is sent once, with the request's value.
+                    queryParams.AddRange(BaseParameters.Where(kv => !requestParams.Any(field => field.Key == kv.Key)));
                 }
 
-                // Convert request to key-values
-                queryParams.AddRange(RequestToKeyValues<T>(request));
+                queryParams.AddRange(requestParams);
 
 
                 var content = new FormUrlEncodedContent(queryParams);
@@ -222,7 +223,7 @@ namespace RestApiTemplate.Client {
 
         /// <summary>
         /// Sends every public property except Url and Method, named exactly as the property and
-        /// converted with ToString().
+        /// converted with ToString(), or empty when null.
         /// </summary>
         List<KeyValuePair<string, string>> RequestToKeyValues<T>(ApiRequestBase request) {
             var kv = new List<KeyValuePair<string, string>>();
@@ -230,8 +231,8 @@ namespace RestApiTemplate.Client {
             foreach (var p in request.GetType().GetProperties()) {
                 // Ignore the Url and Method fields
                 if(p.Name != "Url" && p.Name != "Method") {
-                        // A property whose value is null throws NullReferenceException here.
-                        kv.Add(new KeyValuePair<string, string>(p.Name, p.GetValue(request).ToString()));
+                        // A property whose value is null is sent as an empty value.
+                        kv.Add(new KeyValuePair<string, string>(p.Name, p.GetValue(request)?.ToString() ?? string.Empty));
                 }
             }
 

@@ -59,6 +59,22 @@ namespace RestApiTemplate.Tests
         }
 
         [Fact]
+        public async Task AFormKeyInBothBaseParametersAndTheRequestIsSentOnceWithTheRequestsValue()
+        {
+            await NewClient(true, ("Email", "base@b.cd")).SendRequest<LoginResponse>(new LoginRequest("a@b.cd", "Secret1!"));
+
+            Assert.Equal("Email=a%40b.cd&Password=Secret1%21", api.Sent.Single().Content);
+        }
+
+        [Fact]
+        public async Task ANullPropertyIsSentEmptyWhenValidationIsOff()
+        {
+            await NewClient(false).SendRequest<LoginResponse>(new LoginRequest(null, "x"));
+
+            Assert.Equal("Email=&Password=x", api.Sent.Single().Content);
+        }
+
+        [Fact]
         public async Task TheAuthTokenIsSentUntilRemoved()
         {
             var client = NewClient();

@@ -1,5 +1,6 @@
 using System.Linq;
 using Bunit;
+using RestApiTemplate.BlazorClient.Pages;
 using RestApiTemplate.BlazorClient.Pages.Account;
 using Xunit;
 using static RestApiTemplate.Tests.PageContext;
@@ -26,6 +27,22 @@ namespace RestApiTemplate.Tests
             Assert.Equal("\"t1\"", context.Get("token"));
             Assert.Equal("\"alice\"", context.Get("username"));
             Assert.Equal("false", context.Get("email_verified"));
+        }
+
+        [Fact]
+        public void LoginShowsTheTextOfAFailedReply()
+        {
+            using var context = new PageContext();
+            context.Api.Status = System.Net.HttpStatusCode.Unauthorized;
+            context.Api.Body = "Wrong e-mail or password.";
+            var page = context.Render<Login>();
+
+            Type(page, "Email Address", "alice@example.com");
+            Type(page, "Password", "Secret1!");
+            Press(page, "Login");
+
+            page.WaitForAssertion(() => Assert.Equal("Wrong e-mail or password.", page.Find(".error-message").TextContent));
+            Assert.Null(context.Get("token"));
         }
 
         [Fact]
@@ -63,6 +80,30 @@ namespace RestApiTemplate.Tests
             Assert.Contains("Username must be a string with a minimum length of 5", page.Find(".error-message").TextContent);
             Assert.Empty(context.Api.Sent);
             Assert.Equal("/", context.Path);
+        }
+
+        [Fact]
+        public void RegisterSendsASignedInUserOnAndKeepsTheirEmail()
+        {
+            using var context = new PageContext();
+            context.Set("token", "t1");
+            context.Set("email", "alice@example.com");
+            context.Set("email_verified", true);
+
+            context.Render<Register>();
+
+            Assert.Equal("/dashboard", context.Path);
+            Assert.Equal("\"alice@example.com\"", context.Get("email"));
+        }
+
+        [Fact]
+        public void TheDashboardSendsASignedOutVisitorToLoginOnly()
+        {
+            using var context = new PageContext();
+
+            context.Render<Dashboard>();
+
+            Assert.Equal("/login", context.Path);
         }
 
         [Fact]

@@ -41,8 +41,8 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         public string ErrMessage { get; set; }
 
         /// <summary>
-        /// Same gate as the dashboard: without a token and email the user goes to login, and if the
-        /// email is unverified the later navigation to email verification takes over.
+        /// Same gate as the dashboard: without a token and email the user goes to login, else if the
+        /// email is unverified to email verification.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -54,17 +54,16 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             {
                 NavigationManager.NavigateTo("login");
             }
-            if (!verified)
+            else if (!verified)
             {
                 NavigationManager.NavigateTo("emailverif");
             }
         }
 
         /// <summary>
-        /// async void means callers cannot await this and exceptions other than ValidationException
-        /// escape unobserved; EventCallback still accepts it as an Action.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards.
         /// </summary>
-        protected async void SubmitPressed()
+        protected async Task SubmitPressed()
         {
             try
             {

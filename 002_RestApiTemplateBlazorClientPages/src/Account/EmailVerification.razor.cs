@@ -50,26 +50,21 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             // on this page.
             bool verified = await Storage.GetItemAsync<bool>("email_verified");
 
-            // If only the email is missing, the token check below can still run and override this
-            // navigation to login.
             if (string.IsNullOrEmpty(storedEmail) || string.IsNullOrEmpty(token))
             {
                 NavigationManager.NavigateTo("login");
             }
 
-            // The token test repeats the one above so that a missing token never leads to the
-            // dashboard.
-            if (!string.IsNullOrEmpty(token) && verified)
+            else if (!string.IsNullOrEmpty(token) && verified)
             {
                 NavigationManager.NavigateTo("dashboard");
             }
         }
 
         /// <summary>
-        /// async void: exceptions other than ValidationException are not caught here or by the
-        /// caller.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards.
         /// </summary>
-        protected async void SubmitPressed()
+        protected async Task SubmitPressed()
         {
             try
             {

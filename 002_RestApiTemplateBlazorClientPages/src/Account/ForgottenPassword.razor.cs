@@ -62,9 +62,9 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         }
 
         /// <summary>
-        /// async void: only ValidationException is turned into a visible message.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards.
         /// </summary>
-        protected async void SubmitPressed()
+        protected async Task SubmitPressed()
         {
             try
             {

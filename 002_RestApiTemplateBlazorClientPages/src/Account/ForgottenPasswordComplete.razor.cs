@@ -73,9 +73,9 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         }
 
         /// <summary>
-        /// async void: only ValidationException is caught and shown through the error component.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards.
         /// </summary>
-        protected async void SubmitPressed()
+        protected async Task SubmitPressed()
         {
             try
             {
@@ -142,9 +142,8 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
 
             builder.OpenElement(36, "div");
             builder.AddAttribute(37, "class", "btn-row");
-            // The Resend Email anchor has no href or click handler, so selecting it does not
-            // navigate or send anything.
-            builder.AddMarkupContent(38, "<a class=\"mat-body2 mtop link\">Resend Email</a>\r\n    <div style=\"flex-grow:1;\"></div>");
+            // Resend Email leads back to the forgotten-password page, which sends the e-mail again.
+            builder.AddMarkupContent(38, "<a class=\"mat-body2 mtop link\" href=\"forgotpass\">Resend Email</a>\r\n    <div style=\"flex-grow:1;\"></div>");
             builder.OpenComponent<MatButton>(39);
             builder.AddAttribute(40, "Raised", true);
             builder.AddAttribute(41, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SubmitPressed));

@@ -51,9 +51,8 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
                 NavigationManager.NavigateTo(await Storage.GetItemAsync<bool>("email_verified") ? "dashboard" : "emailverif", false);
             }
 
-            // This check also runs when the token branch above has already navigated. Any stored
-            // e-mail sets the expiry message, even when a token is present.
-            if (!string.IsNullOrEmpty(storedEmail))
+            // A stored e-mail with no token means the session has expired.
+            else if (!string.IsNullOrEmpty(storedEmail))
             {
                 ErrMessage = "Your session has expired, please login again.";
                 ErrVisible = true;
@@ -61,17 +60,17 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         }
 
         /// <summary>
-        /// async void, so the renderer does not await it. Only validation errors are caught here;
-        /// anything else thrown by the request or storage is not handled in this method.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards. Only validation
+        /// errors are caught here; anything else thrown by the request or storage is not handled in
+        /// this method.
         /// </summary>
-        protected async void LoginPressed()
+        protected async Task LoginPressed()
         {
             try
             {
                 var response = await Client.SendRequest<LoginResponse>(new LoginRequest(Email, Password));
 
-                // A non-OK status does nothing visible: no storage writes, no navigation and no
-                // error message.
+                // A non-OK status writes nothing and shows the reply's error text.
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     // The token is written after e-mail and username. If a write fails midway, no
@@ -88,12 +87,14 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
                     else
                         NavigationManager.NavigateTo("emailverif", false);
                 }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
+                }
             }
             catch (System.ComponentModel.DataAnnotations.ValidationException ex)
             {
-                // ErrVisible and ErrMessage change after an await inside an async void handler, so
-                // whether the message appears right away depends on the event callback's
-                // re-render.
                 ErrMessage = ex.Message;
                 ErrVisible = true;
             }

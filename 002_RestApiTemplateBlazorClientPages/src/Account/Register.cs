@@ -53,17 +53,17 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
 
             // Writes an empty string rather than removing the key. The Login and Welcome pages
             // test with IsNullOrEmpty, so an empty value counts as no e-mail.
-            if (!string.IsNullOrEmpty(storedEmail))
+            else if (!string.IsNullOrEmpty(storedEmail))
             {
                 await Storage.SetItemAsync("email", string.Empty);
             }
         }
 
         /// <summary>
-        /// async void event handler. Only ValidationException is caught, and a non-OK response
-        /// gives no feedback to the user.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards. Only
+        /// ValidationException is caught; a non-OK response shows the reply's error text.
         /// </summary>
-        protected async void CreateAccountPressed()
+        protected async Task CreateAccountPressed()
         {
             try
             {
@@ -82,6 +82,11 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
                     await Storage.SetItemAsync("token", response.Values.Token);
 
                     NavigationManager.NavigateTo("emailverif", false);
+                }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
                 }
             }
             catch (System.ComponentModel.DataAnnotations.ValidationException ex)
