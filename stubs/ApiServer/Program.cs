@@ -80,6 +80,37 @@ app.MapMethods("/auth/email-verification", new[] { "PATCH" }, (HttpContext conte
     return Reply(new EmailVerificationResendResponse());
 });
 
+app.MapPost("/auth/forgotten-password", async (HttpContext context) =>
+{
+    var form = await context.Request.ReadFormAsync();
+    if (!users.TryGetValue(form["Email"].ToString(), out var user))
+        return Results.Text("No account has this e-mail.", statusCode: 404);
+    MailKey(user);
+    return Reply(new ForgottenPasswordResponse());
+});
+
+app.MapPost("/auth/forgotten-password/complete", async (HttpContext context) =>
+{
+    var form = await context.Request.ReadFormAsync();
+    if (!users.TryGetValue(form["Email"].ToString(), out var user) || user.Key == null || user.Key != form["EmailVerifKey"])
+        return Results.Text("Wrong e-mail or key.", statusCode: 400);
+    user.Password = form["NewPassword"];
+    user.Key = null;
+    return Reply(new ForgottenPasswordCompleteResponse());
+});
+
+app.MapPost("/auth/change-password", async (HttpContext context) =>
+{
+    var user = SignedIn(context);
+    if (user == null)
+        return Results.Text("Not signed in.", statusCode: 401);
+    var form = await context.Request.ReadFormAsync();
+    if (user.Password != form["OldPassword"])
+        return Results.Text("Wrong password.", statusCode: 401);
+    user.Password = form["NewPassword"];
+    return Reply(new ChangePasswordResponse());
+});
+
 app.MapPost("/test", () => Reply(new TestResponse()));
 app.MapGet("/test", (HttpContext context) =>
     SignedIn(context) == null ? Results.Text("Not signed in.", statusCode: 401) : Reply(new TestResponse()));

@@ -11,6 +11,8 @@ using RestApiTemplate.BlazorClient.Layouts;
 using RestApiTemplate.BlazorClient.Shared;
 using RestApiTemplate.Client;
 using RestApiTemplate.Models;
+using RestApiTemplate.Models.Request.Auth;
+using RestApiTemplate.Models.Response.Auth;
 
 namespace RestApiTemplate.BlazorClient.Pages.Account
 {
@@ -67,7 +69,25 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         {
             try
             {
-                await Task.CompletedTask;
+                if (NewPassword != ConfirmNewPassword)
+                {
+                    ErrMessage = "The new password and its confirmation do not match.";
+                    ErrVisible = true;
+                    return;
+                }
+
+                Client.SetAuthToken(await Storage.GetItemAsync<string>("token"));
+                var response = await Client.SendRequest<ChangePasswordResponse>(new ChangePasswordRequest(OldPassword, NewPassword));
+
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    NavigationManager.NavigateTo("dashboard");
+                }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
+                }
             }
             catch (ValidationException ex)
             {

@@ -11,6 +11,8 @@ using RestApiTemplate.BlazorClient.Layouts;
 using RestApiTemplate.BlazorClient.Shared;
 using RestApiTemplate.Client;
 using RestApiTemplate.Models;
+using RestApiTemplate.Models.Request.Auth;
+using RestApiTemplate.Models.Response.Auth;
 
 namespace RestApiTemplate.BlazorClient.Pages.Account
 {
@@ -68,7 +70,20 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         {
             try
             {
-                await Task.CompletedTask;
+                Client.SetAuthToken(await Storage.GetItemAsync<string>("token"));
+                var response = await Client.SendRequest<EmailVerificationResponse>(new EmailVerificationRequest(EmailKey));
+
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    await Storage.SetItemAsync("token", response.Values.NewToken);
+                    await Storage.SetItemAsync("email_verified", true);
+                    NavigationManager.NavigateTo("welcome");
+                }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
+                }
             }
             catch (ValidationException ex)
             {

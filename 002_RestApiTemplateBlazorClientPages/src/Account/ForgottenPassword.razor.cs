@@ -6,6 +6,8 @@ using Microsoft.AspNetCore.Components.Web;
 using RestApiTemplate.BlazorClient.Layouts;
 using RestApiTemplate.BlazorClient.Shared;
 using RestApiTemplate.Client;
+using RestApiTemplate.Models.Request.Auth;
+using RestApiTemplate.Models.Response.Auth;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
@@ -68,7 +70,19 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         {
             try
             {
-                await Task.CompletedTask;
+                var response = await Client.SendRequest<ForgottenPasswordResponse>(new ForgottenPasswordRequest(Email));
+
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    // ForgottenPasswordComplete reads the stored e-mail as the reset target.
+                    await Storage.SetItemAsync("email", Email);
+                    NavigationManager.NavigateTo("forgotpasscomplete");
+                }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
+                }
             }
             catch (ValidationException ex)
             {

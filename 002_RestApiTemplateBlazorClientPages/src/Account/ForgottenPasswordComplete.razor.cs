@@ -7,6 +7,8 @@ using RestApiTemplate.BlazorClient.Layouts;
 using RestApiTemplate.BlazorClient.Shared;
 using RestApiTemplate.Client;
 using RestApiTemplate.Models;
+using RestApiTemplate.Models.Request.Auth;
+using RestApiTemplate.Models.Response.Auth;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
@@ -79,7 +81,25 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         {
             try
             {
-                await Task.CompletedTask;
+                if (NewPassword != ConfirmNewPassword)
+                {
+                    ErrMessage = "The new password and its confirmation do not match.";
+                    ErrVisible = true;
+                    return;
+                }
+
+                string storedEmail = await Storage.GetItemAsync<string>("email");
+                var response = await Client.SendRequest<ForgottenPasswordCompleteResponse>(new ForgottenPasswordCompleteRequest(storedEmail, EmailKey, NewPassword));
+
+                if (response.StatusCode == System.Net.HttpStatusCode.OK)
+                {
+                    NavigationManager.NavigateTo("login");
+                }
+                else
+                {
+                    ErrMessage = response.ErrorText;
+                    ErrVisible = true;
+                }
             }
             catch (ValidationException ex)
             {
