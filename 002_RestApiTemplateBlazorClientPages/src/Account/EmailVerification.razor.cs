@@ -56,7 +56,6 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             {
                 NavigationManager.NavigateTo("login");
             }
-
             else if (!string.IsNullOrEmpty(token) && verified)
             {
                 NavigationManager.NavigateTo("dashboard");
