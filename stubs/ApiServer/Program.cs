@@ -34,6 +34,14 @@ User SignedIn(HttpContext context)
     return header.StartsWith("Bearer ") && sessions.TryGetValue(header.Substring(7), out var user) ? user : null;
 }
 
+bool UseKey(User user, string key)
+{
+    if (user.Key == null || user.Key != key)
+        return false;
+    user.Key = null;
+    return true;
+}
+
 void MailKey(User user)
 {
     user.Key = RandomNumberGenerator.GetInt32(1000000).ToString("D6");
@@ -64,10 +72,9 @@ app.MapPost("/auth/email-verification", async (HttpContext context) =>
     if (user == null)
         return Results.Text("Not signed in.", statusCode: 401);
     var form = await context.Request.ReadFormAsync();
-    if (user.Key == null || user.Key != form["EmailVerifKey"])
+    if (!UseKey(user, form["EmailVerifKey"]))
         return Results.Text("Wrong key.", statusCode: 400);
     user.Verified = true;
-    user.Key = null;
     return Reply(new EmailVerificationResponse(NewToken(user)));
 });
 
@@ -92,10 +99,9 @@ app.MapPost("/auth/forgotten-password", async (HttpContext context) =>
 app.MapPost("/auth/forgotten-password/complete", async (HttpContext context) =>
 {
     var form = await context.Request.ReadFormAsync();
-    if (!users.TryGetValue(form["Email"].ToString(), out var user) || user.Key == null || user.Key != form["EmailVerifKey"])
+    if (!users.TryGetValue(form["Email"].ToString(), out var user) || !UseKey(user, form["EmailVerifKey"]))
         return Results.Text("Wrong e-mail or key.", statusCode: 400);
     user.Password = form["NewPassword"];
-    user.Key = null;
     return Reply(new ForgottenPasswordCompleteResponse());
 });
 

@@ -12,15 +12,6 @@ namespace RestApiTemplate.Tests
     /// </summary>
     public class HandlerTests
     {
-        static PageContext SignedIn(bool verified)
-        {
-            var context = new PageContext();
-            context.Set("token", "t1");
-            context.Set("email", "alice@example.com");
-            context.Set("email_verified", verified);
-            return context;
-        }
-
         [Fact]
         public void EmailVerificationSendsTheKeyWithTheSessionAndStoresTheNewToken()
         {

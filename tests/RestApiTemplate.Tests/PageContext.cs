@@ -26,6 +26,18 @@ namespace RestApiTemplate.Tests
             Services.AddSingleton<IClient>(new RestApiTemplate.Client.Client(new HttpClient(Api), "http://localhost/"));
         }
 
+        /// <summary>
+        /// A context whose storage holds the session of a signed-in user.
+        /// </summary>
+        public static PageContext SignedIn(bool verified)
+        {
+            var context = new PageContext();
+            context.Set("token", "t1");
+            context.Set("email", "alice@example.com");
+            context.Set("email_verified", verified);
+            return context;
+        }
+
         public ILocalStorageService Storage => Services.GetRequiredService<ILocalStorageService>();
 
         public string Path => new Uri(Services.GetRequiredService<NavigationManager>().Uri).AbsolutePath;

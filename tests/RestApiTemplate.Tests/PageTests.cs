@@ -85,10 +85,7 @@ namespace RestApiTemplate.Tests
         [Fact]
         public void RegisterSendsASignedInUserOnAndKeepsTheirEmail()
         {
-            using var context = new PageContext();
-            context.Set("token", "t1");
-            context.Set("email", "alice@example.com");
-            context.Set("email_verified", true);
+            using var context = SignedIn(true);
 
             context.Render<Register>();
 
@@ -109,10 +106,7 @@ namespace RestApiTemplate.Tests
         [Fact]
         public void WelcomeContinueGoesToTheDashboard()
         {
-            using var context = new PageContext();
-            context.Set("token", "t1");
-            context.Set("email", "alice@example.com");
-            context.Set("email_verified", true);
+            using var context = SignedIn(true);
             var page = context.Render<Welcome>();
 
             Press(page, "Continue");

@@ -56,7 +56,7 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             {
                 NavigationManager.NavigateTo("login");
             }
-            else if (!string.IsNullOrEmpty(token) && verified)
+            else if (verified)
             {
                 NavigationManager.NavigateTo("dashboard");
             }
