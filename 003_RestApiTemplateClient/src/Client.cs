@@ -78,7 +78,7 @@ namespace RestApiTemplate.Client {
         public delegate void LoggingCallback(string logLine);
 
         public async Task<ApiResponse<T>> SendRequest<T>(ApiRequestBase request) where T : ApiResponseBase, new() {
-            var uriBuilder = new UriBuilder(new Uri(HttpClient.BaseAddress, request.Url));
+            var uriBuilder = new UriBuilder(HttpClient.BaseAddress == null ? new Uri(request.Url) : new Uri(HttpClient.BaseAddress, request.Url));
             var method = new HttpMethod(request.Method);
 
             try {

@@ -18,9 +18,9 @@ namespace RestApiTemplate.Tests
         /// </summary>
         class SearchRequest : ApiRequestBase
         {
-            public SearchRequest(string email)
+            public SearchRequest(string email, string url = "search?page=2")
             {
-                Url = "search?page=2";
+                Url = url;
                 Method = "GET";
                 Email = email;
             }
@@ -44,6 +44,14 @@ namespace RestApiTemplate.Tests
             Assert.Equal(HttpMethod.Get, request.Method);
             Assert.Equal("?page=2&api_key=k&Email=a%40b.c", request.RequestUri.Query);
             Assert.Null(content);
+        }
+
+        [Fact]
+        public async Task AnAbsoluteUrlIsSentThroughAnHttpClientWithNoBaseAddress()
+        {
+            await new RestApiTemplate.Client.Client(new HttpClient(api)).SendRequest<TestResponse>(new SearchRequest("a@b.c", "http://api.test/search"));
+
+            Assert.Equal("http://api.test/search?Email=a%40b.c", api.Sent.Single().Request.RequestUri.ToString());
         }
 
         [Fact]
