@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
@@ -11,10 +12,11 @@ namespace RestApiTemplate.Tests
 {
     /// <summary>
     /// The HTTP side of the API: records each request with its body and answers with Status and
-    /// Body.
+    /// Body, or throws Failure when it is set.
     /// </summary>
     public class FakeApi : HttpMessageHandler
     {
+        public Exception Failure { get; set; }
         public HttpStatusCode Status { get; set; } = HttpStatusCode.OK;
         public string Body { get; set; } = "{}";
         public List<(HttpRequestMessage Request, string Content)> Sent { get; } = new List<(HttpRequestMessage, string)>();
@@ -22,6 +24,8 @@ namespace RestApiTemplate.Tests
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             Sent.Add((request, request.Content == null ? null : await request.Content.ReadAsStringAsync()));
+            if (Failure != null)
+                throw Failure;
             return new HttpResponseMessage(Status) { Content = new StringContent(Body) };
         }
     }

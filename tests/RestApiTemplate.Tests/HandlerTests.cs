@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using Bunit;
 using RestApiTemplate.BlazorClient.Pages.Account;
 using Xunit;
@@ -32,6 +33,19 @@ namespace RestApiTemplate.Tests
         }
 
         [Fact]
+        public void EmailVerificationShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = SignedIn(false);
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<EmailVerification>();
+
+            Type(page, "6 digit key", "042917");
+            Press(page, "Submit");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
+        }
+
+        [Fact]
         public void ForgottenPasswordSendsTheEmailAndStoresItAsTheResetTarget()
         {
             using var context = new PageContext();
@@ -45,6 +59,19 @@ namespace RestApiTemplate.Tests
             Assert.Equal("http://localhost/auth/forgotten-password", request.RequestUri.ToString());
             Assert.Equal("Email=alice%40example.com", content);
             Assert.Equal("\"alice@example.com\"", context.Get("email"));
+        }
+
+        [Fact]
+        public void ForgottenPasswordShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = new PageContext();
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<ForgottenPassword>();
+
+            Type(page, "Email Address", "alice@example.com");
+            Press(page, "Submit");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
         }
 
         [Fact]
@@ -82,6 +109,22 @@ namespace RestApiTemplate.Tests
         }
 
         [Fact]
+        public void ForgottenPasswordCompleteShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = new PageContext();
+            context.Set("email", "alice@example.com");
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<ForgottenPasswordComplete>();
+
+            Type(page, "6 digit key", "042917");
+            Type(page, "New Password", "Secret2!");
+            Type(page, "Confirm New Password", "Secret2!");
+            Press(page, "Submit");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
+        }
+
+        [Fact]
         public void ChangePasswordSendsBothPasswordsWithTheSession()
         {
             using var context = SignedIn(true);
@@ -112,6 +155,21 @@ namespace RestApiTemplate.Tests
 
             Assert.Equal("The new password and its confirmation do not match.", page.Find(".error-message").TextContent);
             Assert.Empty(context.Api.Sent);
+        }
+
+        [Fact]
+        public void ChangePasswordShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = SignedIn(true);
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<ChangePassword>();
+
+            Type(page, "Old Password", "Secret1!");
+            Type(page, "New Password", "Secret2!");
+            Type(page, "Confirm New Password", "Secret2!");
+            Press(page, "Submit");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using Bunit;
 using RestApiTemplate.BlazorClient.Pages;
 using RestApiTemplate.BlazorClient.Pages.Account;
@@ -46,6 +47,20 @@ namespace RestApiTemplate.Tests
         }
 
         [Fact]
+        public void LoginShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = new PageContext();
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<Login>();
+
+            Type(page, "Email Address", "alice@example.com");
+            Type(page, "Password", "Secret1!");
+            Press(page, "Login");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
+        }
+
+        [Fact]
         public void RegisterStoresTheNewUnverifiedSessionAndGoesToEmailVerification()
         {
             using var context = new PageContext();
@@ -63,6 +78,22 @@ namespace RestApiTemplate.Tests
             Assert.Equal("\"t2\"", context.Get("token"));
             Assert.Equal("\"alice@example.com\"", context.Get("email"));
             Assert.Equal("false", context.Get("email_verified"));
+        }
+
+        [Fact]
+        public void RegisterShowsWhyTheServerCouldNotBeReached()
+        {
+            using var context = new PageContext();
+            context.Api.Failure = new HttpRequestException("Connection refused");
+            var page = context.Render<Register>();
+
+            Type(page, "Username", "alice");
+            Type(page, "Full Name", "Alice Smith");
+            Type(page, "Email Address", "alice@example.com");
+            Type(page, "Password", "Secret1!");
+            Press(page, "Create Account");
+
+            page.WaitForAssertion(() => Assert.Equal("Connection refused", page.Find(".error-message").TextContent));
         }
 
         [Fact]

@@ -106,6 +106,13 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
                 ErrMessage = ex.Message;
                 ErrVisible = true;
             }
+            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException || ex is TaskCanceledException || ex is FormatException)
+            {
+                // The server could not be reached, did not answer in time or sent an unreadable
+                // reply.
+                ErrMessage = ex.Message;
+                ErrVisible = true;
+            }
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)

@@ -60,9 +60,9 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         }
 
         /// <summary>
-        /// Returns Task, so EventCallback awaits it and renders the page afterwards. Only validation
-        /// errors are caught here; anything else thrown by the request or storage is not handled in
-        /// this method.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards. Validation errors
+        /// and a failed exchange with the server are shown; anything else thrown by the request or
+        /// storage is not handled in this method.
         /// </summary>
         protected async Task LoginPressed()
         {
@@ -95,6 +95,13 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             }
             catch (System.ComponentModel.DataAnnotations.ValidationException ex)
             {
+                ErrMessage = ex.Message;
+                ErrVisible = true;
+            }
+            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException || ex is TaskCanceledException || ex is FormatException)
+            {
+                // The server could not be reached, did not answer in time or sent an unreadable
+                // reply.
                 ErrMessage = ex.Message;
                 ErrVisible = true;
             }

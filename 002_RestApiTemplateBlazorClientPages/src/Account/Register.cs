@@ -60,8 +60,9 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         }
 
         /// <summary>
-        /// Returns Task, so EventCallback awaits it and renders the page afterwards. Only
-        /// ValidationException is caught; a non-OK response shows the reply's error text.
+        /// Returns Task, so EventCallback awaits it and renders the page afterwards. A
+        /// ValidationException or a failed exchange with the server shows its message; a non-OK
+        /// response shows the reply's error text.
         /// </summary>
         protected async Task CreateAccountPressed()
         {
@@ -91,6 +92,13 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
             }
             catch (System.ComponentModel.DataAnnotations.ValidationException ex)
             {
+                ErrMessage = ex.Message;
+                ErrVisible = true;
+            }
+            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException || ex is TaskCanceledException || ex is FormatException)
+            {
+                // The server could not be reached, did not answer in time or sent an unreadable
+                // reply.
                 ErrMessage = ex.Message;
                 ErrVisible = true;
             }
