@@ -84,15 +84,11 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
                     ErrVisible = true;
                 }
             }
-            catch (ValidationException ex)
+            // A failed validation, or a server that could not be reached, did not answer in time or
+            // sent an unreadable reply, shows its message.
+            catch (Exception ex) when (ex is ValidationException || ex is System.Net.Http.HttpRequestException
+                || ex is TaskCanceledException || ex is FormatException)
             {
-                ErrMessage = ex.Message;
-                ErrVisible = true;
-            }
-            catch (Exception ex) when (ex is System.Net.Http.HttpRequestException || ex is TaskCanceledException || ex is FormatException)
-            {
-                // The server could not be reached, did not answer in time or sent an unreadable
-                // reply.
                 ErrMessage = ex.Message;
                 ErrVisible = true;
             }
