@@ -17,17 +17,17 @@ namespace RestApiTemplate.Models.DataAnnotations
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
             // Any non-string value makes this cast throw instead of returning a validation error.
-            var passwd = (string)value;
+            var key = (string)value;
 
-            if (passwd.Length != emailVerifKeyLength)
+            if (key.Length != emailVerifKeyLength)
             {
                 return new ValidationResult($"Email verification key must be {emailVerifKeyLength} characters.");
             }
 
-            for (int i = 0; i < passwd.Length; i++)
+            for (int i = 0; i < key.Length; i++)
             {
                 // Checks against literal ASCII digits, so other Unicode digits are rejected.
-                if(!"0123456789".Contains(passwd[i].ToString()))
+                if(!"0123456789".Contains(key[i].ToString()))
                 {
                     return new ValidationResult($"Email verification key can only contain digits ('0'-'9').");
                 }
