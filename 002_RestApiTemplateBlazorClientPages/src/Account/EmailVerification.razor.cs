@@ -44,8 +44,6 @@ namespace RestApiTemplate.BlazorClient.Pages.Account
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
-            await Task.CompletedTask;
-
             string storedEmail = await Storage.GetItemAsync<string>("email");
             string token = await Storage.GetItemAsync<string>("token");
             // A missing "email_verified" entry reads as false, so without the flag the user stays
