@@ -161,8 +161,7 @@ namespace RestApiTemplate.Client {
                 try {
                     // An unreadable success body throws FormatException instead of returning a
                     // reply; a body of "null" gives null Values.
-                    var obj = JsonConvert.DeserializeObject<T>(body);
-                    responseObj.Values = obj;
+                    responseObj.Values = JsonConvert.DeserializeObject<T>(body);
                 } catch {
                     throw new FormatException("Response body deserialization failed.");
                 }
