@@ -20,21 +20,21 @@ namespace RestApiTemplate.Models.DataAnnotations
             }
 
             // Non-strings are rejected; an empty string with every rule off passes.
-            if (value is string checkee)
+            if (value is string password)
             {
                 // Rules run in order and only the first failing one is reported.
-                if (passwordConfig.RequireUpperCaseChar && !checkee.Any(char.IsUpper))
+                if (passwordConfig.RequireUpperCaseChar && !password.Any(char.IsUpper))
                 {
                     return new ValidationResult("Passwords must have at least one uppercase ('A'-'Z').");
                 }
 
                 // Fails when every character is a letter or digit, e.g. "Abc123".
-                if (passwordConfig.RequireNonAlphanumeric && checkee.All(char.IsLetterOrDigit))
+                if (passwordConfig.RequireNonAlphanumeric && password.All(char.IsLetterOrDigit))
                 {
                     return new ValidationResult("Passwords must have at least one non alphanumeric character.");
                 }
 
-                if (passwordConfig.RequireDigit && !checkee.Any(char.IsDigit))
+                if (passwordConfig.RequireDigit && !password.Any(char.IsDigit))
                 {
                     return new ValidationResult("Passwords must have at least one digit ('0'-'9').");
                 }
